@@ -147,6 +147,19 @@ public class KillEffectTests
     }
 
     [Fact]
+    public void StoppedTimerRunsItsCallbackOnlyWhenAsked()
+    {
+        var timers = new CallDelayFun();
+        var stopped = 0;
+        var asked = 0;
+        timers.DelayCall(1, () => stopped++).Stop();
+        timers.DelayCall(1, () => asked++).Stop(true);
+        timers.Update(2);
+        Assert.Equal(0, stopped);
+        Assert.Equal(1, asked);
+    }
+
+    [Fact]
     public void TimerSetInAMissionNeverRunsAfterItsEnd()
     {
         var runs = 0;

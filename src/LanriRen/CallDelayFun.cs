@@ -73,6 +73,7 @@ namespace LanriRen
 
         public void Update(float dt)
         {
+            if (IsEnd) return;
             _nowTime += dt;
             // Any overshoot past the interval is dropped, not carried over, when the timer
             // restarts at zero.
