@@ -68,7 +68,7 @@ public class KillEffectTests
         var mission = Start();
         Kill(mission, 3, 16);
         Kill(mission);
-        Assert.Equal(new[] { "firstblood", "Dominating" }, mission.SoundsMade);
+        Assert.Equal(new[] { "firstblood", "Killing_Spree" }, mission.SoundsMade);
     }
 
     [Theory]
@@ -81,7 +81,7 @@ public class KillEffectTests
         Assert.Equal("UltraKill", mission.SoundsMade.Last());
         if (playerDies) mission.KillAgent(mission.MainAgent, mission.Teams.PlayerEnemy.ActiveAgents[0]);
         Tick(mission, 0.3f);
-        Assert.Equal(playerDies ? "UltraKill" : "Dominating", mission.SoundsMade.Last());
+        Assert.Equal(playerDies ? "UltraKill" : "Killing_Spree", mission.SoundsMade.Last());
     }
 
     [Theory]

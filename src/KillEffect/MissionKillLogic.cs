@@ -85,9 +85,9 @@ namespace KillEffect
                 WaitPlayKillLevelDelayTimer = null;
                 for (var i = 0; i < KillLevel.Length; i++)
                 {
-                    // Milestones fall at every fourth kill: 4 kills gives index 1, and 28 kills
-                    // gives index 7. Index 0 is never reached because KillCount exceeds 3.
-                    if (KillCount == 4 * i)
+                    // Milestones fall at every fourth kill: 4 kills gives index 0, and 32 kills
+                    // gives index 7.
+                    if (KillCount == 4 * (i + 1))
                     {
                         Mission.MakeSound(KillLevel[i], Mission.MainAgent.Position, false, true, -1, -1);
                         return;
