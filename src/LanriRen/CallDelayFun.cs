@@ -106,11 +106,11 @@ namespace LanriRen
             }
         }
 
-        public void Stop(bool bol = false)
+        public void Stop(bool invokeEndAction = false)
         {
             // A timer that has already ended or been stopped never runs its callback from here.
             if (IsEnd) return;
-            if (bol)
+            if (invokeEndAction)
             {
                 EndAction?.Invoke();
             }
